@@ -25,11 +25,11 @@ namespace MyFlashPlayer
         {
             // The named mutex is shared across processes in the session, so whichever instance
             // acquires it first becomes the single running copy.
-            System.Threading.Mutex _data = new System.Threading.Mutex(false, "Pelvovan3DPortalFlashPlayer");
+            Mutex mutex = new Mutex(false, "Pelvovan3DPortalFlashPlayer");
 
             // A zero timeout tests ownership without blocking; a second launch falls straight to
             // the else branch.
-            if (_data.WaitOne(0, false) == true)
+            if (mutex.WaitOne(0, false) == true)
             {
 
                 Application.EnableVisualStyles();
@@ -38,7 +38,7 @@ namespace MyFlashPlayer
 
                 // Released only after the form closes, so the mutex stays owned for the whole
                 // lifetime of the first instance.
-                _data.ReleaseMutex();
+                mutex.ReleaseMutex();
 
             }
             else
@@ -60,7 +60,7 @@ namespace MyFlashPlayer
                 catch { }
             }
 
-            _data.Close();
+            mutex.Close();
         }
 
         //ウィンドウをアクティブにする
