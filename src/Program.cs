@@ -29,7 +29,7 @@ namespace MyFlashPlayer
 
             // A zero timeout tests ownership without blocking; a second launch falls straight to
             // the else branch.
-            if (mutex.WaitOne(0, false) == true)
+            if (mutex.WaitOne(0, false))
             {
 
                 Application.EnableVisualStyles();
